@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Soldenia.ReadWriteScript.Core;
+using Soldenia.ReadWriteScript.Core.Facts;
 
 namespace Soldenia.ReadWriteScript.Offline;
 

@@ -50,7 +50,7 @@ public class BotcScript : INotifyPropertyChanged
     /// <summary>
     /// Builds a new instance on every read, so editing one never alters another.
     /// </summary>
-    public static BotcScript Default => new(Meta.Default, [Character.Default ]);
+    public static BotcScript Default => new(Meta.Default, new List<Character> { Character.Default });
 
     #region Properties
 

@@ -68,5 +68,6 @@ public enum TeamEnum
 	[EnumMember(Value = "minion")] Minion,
 	[EnumMember(Value = "demon")] Demon,
 	[EnumMember(Value = "fabled")] Fabled,
-	[EnumMember(Value = "traveller")] Traveller
+	[EnumMember(Value = "traveller")] Traveller,
+	[EnumMember(Value = "unofficial")] Unofficial
 }

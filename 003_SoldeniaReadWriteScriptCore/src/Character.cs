@@ -47,6 +47,7 @@ public record Character : ICharacter
     /// </summary>
     [JsonProperty("reminders", Required = Required.DisallowNull)]
     public ImmutableArray<string> Reminders { get; init; } = ImmutableArray<string>.Empty;
+    public bool ShouldSerializeReminders() => Reminders.Length > 0;
 
     [JsonProperty("setup")]
     public bool? Setup { get; init; }
@@ -56,9 +57,11 @@ public record Character : ICharacter
 
     [JsonProperty("jinxes", Required = Required.DisallowNull)]
     public ImmutableArray<Jinx> Jinxes { get; init; } = ImmutableArray<Jinx>.Empty;
+    public bool ShouldSerializeJinxes() => Jinxes.Length > 0;
 
     [JsonProperty("remindersGlobal", Required = Required.DisallowNull)]
     public ImmutableArray<string> RemindersGlobal { get; init; } = ImmutableArray<string>.Empty;
+    public bool ShouldSerializeRemindersGlobal() => RemindersGlobal.Length > 0;
 
     [JsonProperty("special", Required = Required.DisallowNull)]
     public ImmutableArray<Special.Special> Special
@@ -68,6 +71,8 @@ public record Character : ICharacter
         get => SpecialFeatures.Select(z => z.ToSpecial()).ToArray().ToImmutableArray();
         init => SpecialFeatures = value.Select(z => z.FromSpecial()).ToArray().ToImmutableArray();
     }
+
+    public bool ShouldSerializeSpecial() => SpecialFeatures.Length > 0;
 
     [JsonIgnore]
     public ImmutableArray<ISpecial> SpecialFeatures { get; init; } = ImmutableArray<ISpecial>.Empty;
@@ -85,7 +90,7 @@ public record Character : ICharacter
     public string? Flavor { get; init; }
 
     [JsonIgnore]
-    public SortType SortInfo => Team == TeamEnum.townsfolk ? SortType.None : this.GetSortType();
+    public SortType SortInfo => Team is not TeamEnum.Unofficial ? this.GetSortType() : SortType.None;
 
     [JsonProperty("amyInfo")]
     [JsonConverter(typeof(StringEnumConverter))]

@@ -161,7 +161,7 @@ public record Meta
         {
             bootlegRules.Add(boot);
         }
-        meta.Bootlegger = bootlegRules;
+        meta.Bootlegger.AddRange(bootlegRules);
         // A missing hideTitle value is treated as false on the mutable side.
         meta.IsHideTitle = IsHideTitle ?? false;
         meta.Almanac = Almanac;

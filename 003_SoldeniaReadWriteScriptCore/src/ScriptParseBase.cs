@@ -64,6 +64,15 @@ public abstract partial class ScriptParseBase
     }
 
     /// <summary>
+    /// Turns a character into its serializable form <typeparamref name="T"/>, which decides the fields that are written
+    /// </summary>
+    private static T SerializeCharacter<T>(Character character)
+        where T : Character, ISerializeableCharacter<T>
+    {
+        return T.FromCharacterBase(character);
+    }
+
+    /// <summary>
     /// Try to convert a json array string into a <see cref="BotcScript"/>
     /// </summary>
     /// <param name="json">The json string to deserialize</param>

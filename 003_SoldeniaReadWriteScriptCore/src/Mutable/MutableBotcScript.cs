@@ -18,7 +18,7 @@ public class MutableBotcScript : BotcScript
     public MutableMeta Meta { get; private set; }
     public TrackedList<MutableCharacter> Characters { get; private init; }
 
-    public MutableBotcScript(BotcScript script, Dictionary<string, Character.Character> officialCharacters)
+    public MutableBotcScript(BotcScript script, Dictionary<string, Character> officialCharacters)
         : this(script.Meta, script.Characters, officialCharacters, script.Errors)
     {
     }
@@ -27,8 +27,8 @@ public class MutableBotcScript : BotcScript
 
     public MutableBotcScript(
         Meta metaInformation,
-        ReadOnlyCollection<Character.Character> characters,
-        Dictionary<string, Character.Character> officialCharacters,
+        ReadOnlyCollection<Character> characters,
+        Dictionary<string, Character> officialCharacters,
         ReadOnlyCollection<string>? errors = null
     ) : base(metaInformation, characters, errors)
     {
@@ -100,7 +100,7 @@ public class MutableBotcScript : BotcScript
 
     private bool IsCharactersChanged(
         TrackedList<MutableCharacter> characters,
-        ReadOnlyCollection<Character.Character> readOnlyCollection
+        ReadOnlyCollection<Character> readOnlyCollection
     )
     {
         // The comparison is positional, so reordering characters counts as a change, and so does a
@@ -119,15 +119,15 @@ public class MutableBotcScript : BotcScript
 
     public void Save()
     {
-        List<Character.Character>? newCharacters = NewCharacters();
+        List<Character>? newCharacters = NewCharacters();
         // Overwriting the base state here makes IsChanged return false until the next edit.
         base.Characters = newCharacters.AsReadOnly();
         base.Meta = Meta.ToImmutable();
     }
 
-    private List<Character.Character> NewCharacters()
+    private List<Character> NewCharacters()
     {
-        var newCharacters = new List<Character.Character>();
+        var newCharacters = new List<Character>();
         newCharacters.AddRange(
             Characters.Select(character => character.ToImmutable(Jinxes.Where(j => j.Parent == character.Id)))
         );

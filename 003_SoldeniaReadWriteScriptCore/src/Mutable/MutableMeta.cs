@@ -267,14 +267,14 @@ public class MutableMeta : INotifyPropertyChanged
             Name = Name!,
             Author = Author,
             Background = Background,
-            Logo = Logo
+            Logo = Logo,
+            Bootlegger = new ReadOnlyCollection<string>(Bootlegger.Select(b => b.Rule).ToList()),
+            FirstNight = FirstNight.Select(c => c.Id).ToArray().AsReadOnly(),
+            OtherNight = OtherNight.Select(c => c.Id).ToArray().AsReadOnly(),
+            Almanac = Almanac,
+            // False is stored as null, so only a set flag shows up in the result.
+            IsHideTitle = IsHideTitle ? true : null
         };
-        meta.Bootlegger = new ReadOnlyCollection<string>(Bootlegger.Select(b => b.Rule).ToList());
-        meta.FirstNight = FirstNight.Select(c => c.Id).ToArray().AsReadOnly();
-        meta.OtherNight = OtherNight.Select(c => c.Id).ToArray().AsReadOnly();
-        meta.Almanac = Almanac;
-        // False is stored as null, so only a set flag shows up in the result.
-        meta.IsHideTitle = IsHideTitle ? true : null;
         return meta;
     }
 

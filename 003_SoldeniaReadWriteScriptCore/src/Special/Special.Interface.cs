@@ -37,3 +37,15 @@ public enum TimeOfDay
     Night = OtherNight | FirstNight,
     All = Day | Night | Pregame
 }
+/// <summary>
+/// A rule that carries no value, time or scope.
+/// </summary>
+public interface IFlag
+{
+}
+/// <summary>
+/// A rule that signals a value to a card or a player.
+/// </summary>
+public interface ISignal
+{
+}

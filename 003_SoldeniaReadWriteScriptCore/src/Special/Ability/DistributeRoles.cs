@@ -45,8 +45,8 @@ public record DistributeRoles : ISpecial, INotifyPropertyChanged, ITimeOfDay, IG
                    (
                     Type,
                     Name,
-                    parameter : null,
-                    timeOfDay : h.Time,
+                    value : null,
+                    time : h.Time,
                     global : h.Global
                    );
     }

@@ -45,8 +45,8 @@ public record GhostVotes : ISpecial, INotifyPropertyChanged, ITimeOfDay, IGlobal
     {
         return new Special(Type,
                            Name,
-                           parameter : null,
-                           timeOfDay : h.Time,
+                           value : null,
+                           time : h.Time,
                            global : h.Global);
     }
 

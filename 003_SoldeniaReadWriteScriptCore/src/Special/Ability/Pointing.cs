@@ -49,8 +49,8 @@ public record Pointing : ISpecial, INotifyPropertyChanged, ITimeOfDay, IGlobal
         // No parameter is stored, because Pointing is described fully by Time and Global.
         var special = new Special(Type,
                                   Name,
-                                  parameter : null,
-                                  timeOfDay : h.Time,
+                                  value : null,
+                                  time : h.Time,
                                   global : h.Global);
         return special;
     }
