@@ -24,9 +24,9 @@ public class ImageTests
         ScriptParse.DeserializeScript($$"""[{"id":"c1","name":"C1","ability":"x","image":"{{image}}"}]""").Characters[0];
 
     [Fact]
-    public void ReadsAHomebrewImageFromAnArchive()
+    public void ReadsAHomebrewImageFromAnArchiveOpenedForReading()
     {
-        using ZipArchive archive = Archive(ZipArchiveMode.Update);
+        using ZipArchive archive = Archive(ZipArchiveMode.Read);
 
         Assert.Equal(Png, Homebrew("art/c1.png").GetImageBytes(0, archive));
     }
@@ -34,7 +34,7 @@ public class ImageTests
     [Fact]
     public void BadIndexMissingArchiveAndMissingEntryThrow()
     {
-        using ZipArchive archive = Archive(ZipArchiveMode.Update);
+        using ZipArchive archive = Archive(ZipArchiveMode.Read);
 
         Assert.Throws<IndexOutOfRangeException>(() => Homebrew("art/c1.png").GetImageStream(1, archive));
         Assert.Throws<IndexOutOfRangeException>(() => Homebrew("art/c1.png").GetImageStream(-1));

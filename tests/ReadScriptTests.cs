@@ -37,6 +37,15 @@ public class ReadScriptTests
     }
 
     [Fact]
+    public void ANullImageIsAnEmptyImageList()
+    {
+        BotcScript script = ScriptParse.DeserializeScript("""[{"id":"x","name":"X","ability":"a","image":null}]""");
+
+        Assert.Empty(script.Errors);
+        Assert.Empty(Assert.Single(script.Characters).Image);
+    }
+
+    [Fact]
     public void GivesAnErrorForEachEntryItCannotUse()
     {
         BotcScript script = ScriptParse.DeserializeScript("""[null, "custom_x", {"name":"n"}, {"id":"x","name":"X","ability":"a","image":5}]""");

@@ -36,7 +36,11 @@ public static class ScriptParse
             return (ScriptParseAssembly.GetManifestResourceStream(cImage[index]) ?? throw new NoNullAllowedException())!;
         }
 
-        Stream i = (source.GetEntry(cImage[index]) ?? throw new FileNotFoundException("Image does not exist")).Open();
+        // An entry of an archive opened for reading can't seek, so its bytes are copied into a stream
+        // that can.
+        using Stream entry = (source.GetEntry(cImage[index]) ?? throw new FileNotFoundException("Image does not exist")).Open();
+        MemoryStream i = new();
+        entry.CopyTo(i);
         i.Position = 0;
         return i;
     }

@@ -237,6 +237,7 @@ public abstract partial class ScriptParseBase
         {
             case null:
             case JTokenType.None:
+            case JTokenType.Null:
                 {
                     // if the image token is `null`, then make it an empty array
                     image?.Parent?.Remove();
