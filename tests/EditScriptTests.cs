@@ -64,6 +64,52 @@ public class EditScriptTests
     }
 
     [Fact]
+    public void TellsEditsOfJinxes()
+    {
+        MutableBotcScript script = ScriptParse.DeserializeMutableBotcScript("""
+            [{"id":"a","name":"A","ability":"x","jinxes":[{"id":"b","reason":"r"}]},{"id":"b","name":"B","ability":"x"}]
+            """);
+        script.Save();
+
+        script.Jinxes[0].Rule = "r2";
+        Assert.True(script.IsChanged());
+        script.Jinxes[0].Rule = "r";
+        Assert.False(script.IsChanged());
+        script.Jinxes[0].Delete();
+        Assert.True(script.IsChanged());
+        script.Save();
+        Assert.False(script.IsChanged());
+        Assert.Empty(((BotcScript)script).Characters[0].Jinxes);
+    }
+
+    [Fact]
+    public void TellsEditsOfAlmanacAndHideTitleButNotAnUneditedFalse()
+    {
+        MutableBotcScript script = ScriptParse.DeserializeMutableBotcScript("""
+            [{"id":"_meta","name":"T","hideTitle":false,"firstNight":["dusk","minioninfo","demoninfo","dawn"],"otherNight":["dusk","dawn"]}]
+            """);
+
+        Assert.False(script.IsChanged());
+        script.Meta.Almanac = "https://almanac.invalid";
+        Assert.True(script.IsChanged());
+        script.Meta.Almanac = null;
+        script.Meta.IsHideTitle = true;
+        Assert.True(script.IsChanged());
+    }
+
+    [Fact]
+    public void SavesTheSwapTokenOfACharacterWithoutGlobalReminderWithItsName()
+    {
+        MutableBotcScript script = ScriptParse.DeserializeMutableBotcScript("""
+            [{"id":"c1","name":"C1","ability":"x","special":[{"type":"reveal","name":"replace-character"}]}]
+            """);
+
+        script.Save();
+
+        Assert.Equal<string>(["Is The C1"], ((BotcScript)script).Characters[0].RemindersGlobal);
+    }
+
+    [Fact]
     public void SwapJinxesMovesTheJinxesOfARenamedCharacter()
     {
         MutableBotcScript script = ScriptParse.DeserializeMutableBotcScript("""

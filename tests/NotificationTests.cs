@@ -55,6 +55,46 @@ public class NotificationTests
     }
 
     [Fact]
+    public void LoadedRemindersImagesNightOrdersAndRulesRelayTheirEdits()
+    {
+        MutableBotcScript script = ScriptParse.DeserializeMutableBotcScript("""
+            [{"id":"_meta","name":"T","firstNight":["c1"],"bootlegger":["rule"]},{"id":"c1","name":"C1","ability":"x","reminders":["r"]}]
+            """);
+        MutableCharacter character = script.Characters[0];
+        List<string> seenOnCharacter = Watch(character);
+        List<string> seenOnMeta = Watch(script.Meta);
+
+        character.Reminders[0].Text = "r2";
+        character.Image.Add("a.png");
+        script.Meta.Bootlegger[0].Rule = "rule 2";
+
+        Assert.Equal(["Reminders", "Image"], seenOnCharacter);
+        Assert.Equal(["FirstNight", "FirstNight", "Bootlegger"], seenOnMeta);
+    }
+
+    [Fact]
+    public void EditsOfACopysAppFeaturesStayOnTheCopyUntilCopiedBack()
+    {
+        MutableCharacter character = ScriptParse.DeserializeMutableBotcScript("""
+            [{"id":"c1","name":"C1","ability":"x","special":[{"type":"signal","name":"card","value":"1","time":"day"}]}]
+            """).Characters[0];
+        MutableCharacter copy = character.MakeCopy();
+        List<string> seenOnCharacter = Watch(character);
+        List<string> seenOnCopy = Watch(copy);
+
+        copy.MutableAppFeatures.AbilityPointing.None = TimeOfDay.Night;
+        copy.MutableAppFeatures.Signals[0].CardTimes.None = TimeOfDay.Night;
+
+        Assert.Empty(seenOnCharacter);
+        Assert.Equal(["MutableAppFeatures", "MutableAppFeatures"], seenOnCopy);
+        Assert.Equal(TimeOfDay.None, character.MutableAppFeatures.AbilityPointing.None);
+        Assert.Equal(TimeOfDay.Day, character.MutableAppFeatures.Signals[0].CardTimes.None);
+        copy.CopyTo(character);
+        Assert.Equal(TimeOfDay.Night, character.MutableAppFeatures.AbilityPointing.None);
+        Assert.Equal(TimeOfDay.Night, character.MutableAppFeatures.Signals[0].CardTimes.None);
+    }
+
+    [Fact]
     public void TrackedListRaisesItsEventsOnEachKindOfChange()
     {
         TrackedList<string> list = ["b", "a", "c"];

@@ -140,8 +140,8 @@ public record Character : ICharacter
     };
 
     /// <summary>
-    /// Jinxes are not compared, so two characters that differ only in jinxes count as the same.
-    /// Record equality would instead compare the immutable arrays by reference.
+    /// Jinxes are compared too, by their ids and reasons. Record equality would instead compare the
+    /// immutable arrays by reference.
     /// </summary>
     public bool IsSame(Character test) => Ability == test.Ability
         && AmyInfo == test.AmyInfo
@@ -159,6 +159,7 @@ public record Character : ICharacter
         && Setup == test.Setup
         && Team == test.Team
         && Reminders.SequenceEqual(test.Reminders)
+        && Jinxes.SequenceEqual(test.Jinxes)
         && RemindersGlobal.SequenceEqual(test.RemindersGlobal);
 
     /// <summary>

@@ -176,10 +176,11 @@ public record Meta
     /// <returns></returns>
     public bool IsSame(Meta test)
     {
-        // IsHideTitle and Almanac are not compared, so two metas differing only in those count as
-        // the same.
+        // A missing IsHideTitle counts as false, as it does on the mutable side.
         return
             Author == test.Author &&
+            Almanac == test.Almanac &&
+            (IsHideTitle ?? false) == (test.IsHideTitle ?? false) &&
             Background == test.Background &&
             Logo == test.Logo &&
             Name == test.Name &&

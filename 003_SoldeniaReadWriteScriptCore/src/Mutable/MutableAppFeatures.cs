@@ -34,7 +34,7 @@ public class MutableAppFeatures : INotifyPropertyChanged, IDeletable<ValueChange
     {
         Parent = parent;
         // These handlers are attached only to the ScopeTimes instances present at construction.
-        // Assigning a new instance through a setter (as CopyTo does) raises one change, but later
+        // Assigning a new instance through a setter raises one change, but later
         // edits inside the new instance are not forwarded.
         AbilityPointing.PropertyChanged += AbilityPointing_PropertyChanged;
         AbilityGhostVotes.PropertyChanged += AbilityGhostVotes_PropertyChanged;
@@ -256,23 +256,28 @@ public class MutableAppFeatures : INotifyPropertyChanged, IDeletable<ValueChange
     public event EventHandler<ValueChangedArgs<MutableAppFeatures>>? OnDelete;
 
     /// <summary>
-    /// The ScopeTimes values are assigned by reference, so source and target share those objects
-    /// afterwards. Signals are cleared and then refilled with the same MutableSignal instances.
+    /// The ScopeTimes values are copied into the target's own objects, and the signals are refilled
+    /// with copies, so source and target share no editable object afterwards.
     /// </summary>
     public void CopyTo(MutableAppFeatures target)
     {
-        target.AbilityDistributeRoles = AbilityDistributeRoles;
-        target.AbilityGhostVotes = AbilityGhostVotes;
-        target.AbilityPointing = AbilityPointing;
+        AbilityDistributeRoles.CopyTo(target.AbilityDistributeRoles);
+        AbilityGhostVotes.CopyTo(target.AbilityGhostVotes);
+        AbilityPointing.CopyTo(target.AbilityPointing);
         target.IsHidden = IsHidden;
         target.Multiplier = Multiplier;
-        target.PlayerOpenEyes = PlayerOpenEyes;
+        PlayerOpenEyes.CopyTo(target.PlayerOpenEyes);
         target.SwapRevealToken = SwapRevealToken;
         target.IsSwapRevealToken = IsSwapRevealToken;
         target.Selection = Selection;
-        target.SignalGrimoire = SignalGrimoire;
+        SignalGrimoire.CopyTo(target.SignalGrimoire);
         target.Signals.Clear();
-        target.Signals.AddRange(Signals);
+        target.Signals.AddRange(Signals.Select(signal =>
+        {
+            MutableSignal copy = new(signal.Value) { Direction = signal.Direction };
+            signal.CardTimes.CopyTo(copy.CardTimes);
+            return copy;
+        }));
     }
 
     private void OnPropertyChanged([CallerMemberName] string propertyName = null)
@@ -317,8 +322,9 @@ public class MutableAppFeatures : INotifyPropertyChanged, IDeletable<ValueChange
                 case ReplaceCharacter:
                 {
                     // ??= keeps a token text that is already set. Otherwise it uses the first
-                    // global reminder's text, or falls back to "Is The " plus the parent's name.
-                    SwapRevealToken ??= firstGlobalReminder?.Text ?? CreateFirstGlobal();
+                    // global reminder's text, or stays null, so ToImmutable writes "Is The " plus
+                    // the parent's name, which isn't set yet while the parent is being built.
+                    SwapRevealToken ??= firstGlobalReminder?.Text;
                     IsSwapRevealToken = true;
                     break;
                 }

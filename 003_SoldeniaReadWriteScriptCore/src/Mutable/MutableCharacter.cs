@@ -98,8 +98,14 @@ public record MutableCharacter : ICharacter, IDeletable<ValueChangedArgs<Mutable
     /// </summary>
     public MutableCharacter(IEnumerable<string> reminders, IEnumerable<string> remindersGlobal, IEnumerable<ISpecial> specialFeatures)
     {
-        // Tokens are added before the list handlers are attached, so these initial tokens raise no
-        // events and ReminderModified is not hooked to them.
+        // The list handlers are attached first, so ReminderModified is hooked to the initial tokens
+        // too; nothing can subscribe to this character yet, so their events reach no one.
+        Reminders.ItemAdded += Reminders_ItemAdded;
+        Reminders.ItemRemoved += Reminders_ItemRemoved;
+        Reminders.OrderChanged += Reminders_OrderChanged;
+        Image.ItemAdded += Image_ItemAdded;
+        Image.ItemRemoved += Image_ItemRemoved;
+        Image.OrderChanged += Image_OrderChanged;  
         Reminders.AddRange(reminders.Select(text => new ReminderToken()
         {
             IsGlobal = false,
@@ -115,12 +121,6 @@ public record MutableCharacter : ICharacter, IDeletable<ValueChangedArgs<Mutable
         // Must run after the reminders are filled, otherwise FirstOrDefault would see an empty
         // list.
         MutableAppFeatures = new MutableAppFeatures(this, specialFeatures, Reminders.FirstOrDefault(rt => rt.IsGlobal));
-        Reminders.ItemAdded += Reminders_ItemAdded;
-        Reminders.ItemRemoved += Reminders_ItemRemoved;
-        Reminders.OrderChanged += Reminders_OrderChanged;
-        Image.ItemAdded += Image_ItemAdded;
-        Image.ItemRemoved += Image_ItemRemoved;
-        Image.OrderChanged += Image_OrderChanged;  
         MutableAppFeatures.PropertyChanged += MutableAppFeatures_PropertyChanged;
     }
 
@@ -197,10 +197,13 @@ public record MutableCharacter : ICharacter, IDeletable<ValueChangedArgs<Mutable
         set => SetField(ref _ability, value);
     }
 
+    /// <summary>
+    /// Init fills this character's own list, which keeps the handlers that relay its edits.
+    /// </summary>
     public TrackedList<string> Image
     {
         get => _image;
-        init => _image = value;
+        init => _image.AddRange(value);
     }
 
     public MutableAppFeatures MutableAppFeatures

@@ -31,19 +31,9 @@ public class MutableMeta : INotifyPropertyChanged
     
     public MutableMeta(MutableCharacter[] characters, IEnumerable<string> firstNight, IEnumerable<string> otherNight)
     {
-
-        // Explicit wake orders come first, in the given order; ids with no matching character are
-        // dropped.
-        FirstNight.AddRange(firstNight.Select(id => characters.FirstOrDefault(c => c.Id == id)).Where(c => c != null)!);
-        OtherNight.AddRange(otherNight.Select(id => characters.FirstOrDefault(c => c.Id == id)).Where(c => c != null)!);
-        // Characters not already placed are appended by their own FirstNight number; values below
-        // 1 mean the character does not wake. Example: explicit list [a], b.FirstNight=3,
-        // c.FirstNight=1 gives [a, c, b].
-        FirstNight.AddRange(characters.Where(c => !FirstNight.Contains(c)).Where(c => (c.FirstNight >= 1)).OrderBy(c => c.FirstNight));
-        OtherNight.AddRange(characters.Where(c => !OtherNight.Contains(c)).Where(c => (c.OtherNight >= 1)).OrderBy(c => c.OtherNight));
-        // Handlers are attached only after the initial fill, so building the lists raises no
-        // change events and the initial items get no per-item subscription. Only this constructor
-        // wires the lists; the parameterless one leaves them unobserved.
+        // Handlers are attached before the initial fill, so every item of the lists gets its
+        // per-item subscription. Only this constructor wires the lists; the parameterless one leaves
+        // them unobserved.
         FirstNight.ItemAdded += FirstNight_ItemAdded;
         FirstNight.ItemRemoved += FirstNight_ItemRemoved;
         FirstNight.OrderChanged += FirstNight_OrderChanged;
@@ -53,6 +43,15 @@ public class MutableMeta : INotifyPropertyChanged
         Bootlegger.ItemAdded += Bootlegger_ItemAdded;
         Bootlegger.ItemRemoved += Bootlegger_ItemRemoved;
         Bootlegger.OrderChanged += Bootlegger_OrderChanged;
+        // Explicit wake orders come first, in the given order; ids with no matching character are
+        // dropped.
+        FirstNight.AddRange(firstNight.Select(id => characters.FirstOrDefault(c => c.Id == id)).Where(c => c != null)!);
+        OtherNight.AddRange(otherNight.Select(id => characters.FirstOrDefault(c => c.Id == id)).Where(c => c != null)!);
+        // Characters not already placed are appended by their own FirstNight number; values below
+        // 1 mean the character does not wake. Example: explicit list [a], b.FirstNight=3,
+        // c.FirstNight=1 gives [a, c, b].
+        FirstNight.AddRange(characters.Where(c => !FirstNight.Contains(c)).Where(c => (c.FirstNight >= 1)).OrderBy(c => c.FirstNight));
+        OtherNight.AddRange(characters.Where(c => !OtherNight.Contains(c)).Where(c => (c.OtherNight >= 1)).OrderBy(c => c.OtherNight));
     }
 
     private void Bootlegger_OrderChanged(object? sender, ValueChangedArgs<TrackedList<BootlegRule>> e)
