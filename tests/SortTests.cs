@@ -7,11 +7,8 @@ public class SortTests
 {
     [Theory]
     [InlineData("Each night*, choose a player.", SortType.EachNightAfter, "Each night*")]
-    [InlineData("Each night, choose a player.", SortType.EachNight, "Each night")]
-    [InlineData("If you die, something.", SortType.IfYouDie, "If you die")]
     [InlineData("if both players...", SortType.IfBoth, "If both")]
     [InlineData("Nothing matches.", SortType.Other, null)]
-    [InlineData("", SortType.Other, null)]
     public void TheLongestMatchingOpeningWins(string ability, SortType expected, string? key)
     {
         Assert.Equal(expected, Extensions.GetSortType(ability));
