@@ -144,7 +144,6 @@ public record Meta
     public MutableMeta AsMutable(MutableCharacter[] characters)
     {
         MutableMeta meta;
-        TrackedList<BootlegRule> bootlegRules;
         // The night orders go to the constructor together with the characters, while the plain
         // fields are copied by the initializer.
         meta = new MutableMeta(characters, FirstNight, OtherNight)
@@ -155,13 +154,12 @@ public record Meta
             Name = Name
         };
         // Each raw bootlegger string becomes its own rule, in the original order, so an empty
-        // Bootlegger gives an empty list.
-        bootlegRules = [];
+        // Bootlegger gives an empty list. They go into the meta's own list, whose handlers relay
+        // their edits.
         foreach (BootlegRule boot in Bootlegger.Select(b => new BootlegRule(b)))
         {
-            bootlegRules.Add(boot);
+            meta.Bootlegger.Add(boot);
         }
-        meta.Bootlegger.AddRange(bootlegRules);
         // A missing hideTitle value is treated as false on the mutable side.
         meta.IsHideTitle = IsHideTitle ?? false;
         meta.Almanac = Almanac;
