@@ -14,8 +14,8 @@ public struct Jinx
 public struct QualifiedJinx(Character parent, Character child, Jinx jinx)
 {
     /// <summary>
-    /// The conversion back to Jinx returns the original jinx, so edits to ParentId, ChildId or
-    /// Reason are not carried over.
+    /// The conversion back to Jinx carries edits to ChildId and Reason; a Jinx has no parent, so
+    /// ParentId is not carried over.
     /// </summary>
     private readonly Jinx ChildJinx => jinx;
     public readonly Character Parent => parent;
@@ -30,5 +30,5 @@ public struct QualifiedJinx(Character parent, Character child, Jinx jinx)
     /// </summary>
     private string parentId = parent.Id, childId = child.Id, reason = jinx.Reason;
 
-    public static implicit operator Jinx(QualifiedJinx q) => q.ChildJinx;
+    public static implicit operator Jinx(QualifiedJinx q) => q.ChildJinx with { Id = q.ChildId, Reason = q.Reason };
 }

@@ -130,7 +130,8 @@ public abstract partial class ScriptParseBase
                 // with no error and are skipped.
                 case JObject jsonObjectDictionary:
                     {
-                        string? token = jsonObjectDictionary["id"]?.Value<string>();
+                        // An id that is an object or an array counts as no id.
+                        string? token = (jsonObjectDictionary["id"] as JValue)?.Value<string>();
                         if (token is null)
                         {
                             errorsList.Add($"Object {JsonConvert.SerializeObject(jsonObjectDictionary)} did not have required property id");

@@ -33,9 +33,8 @@ public class MutableAppFeatures : INotifyPropertyChanged, IDeletable<ValueChange
     public MutableAppFeatures(MutableCharacter parent)
     {
         Parent = parent;
-        // These handlers are attached only to the ScopeTimes instances present at construction.
-        // Assigning a new instance through a setter raises one change, but later
-        // edits inside the new instance are not forwarded.
+        // Assigning a new ScopeTimes through a setter raises one change and moves its handler to the
+        // new instance, so later edits inside it are forwarded too.
         AbilityPointing.PropertyChanged += AbilityPointing_PropertyChanged;
         AbilityGhostVotes.PropertyChanged += AbilityGhostVotes_PropertyChanged;
         AbilityDistributeRoles.PropertyChanged += AbilityDistributeRoles_PropertyChanged;
@@ -153,7 +152,12 @@ public class MutableAppFeatures : INotifyPropertyChanged, IDeletable<ValueChange
     public ScopeTimes AbilityPointing
     {
         get => _abilityPointing;
-        set => SetField(ref _abilityPointing, value, nameof(AbilityPointing));
+        set
+        {
+            _abilityPointing.PropertyChanged -= AbilityPointing_PropertyChanged;
+            SetField(ref _abilityPointing, value, nameof(AbilityPointing));
+            _abilityPointing.PropertyChanged += AbilityPointing_PropertyChanged;
+        }
     }
 
     #endregion
@@ -163,7 +167,12 @@ public class MutableAppFeatures : INotifyPropertyChanged, IDeletable<ValueChange
     public ScopeTimes AbilityGhostVotes
     {
         get => _abilityGhostVotes;
-        set => SetField(ref _abilityGhostVotes, value, nameof(AbilityGhostVotes));
+        set
+        {
+            _abilityGhostVotes.PropertyChanged -= AbilityGhostVotes_PropertyChanged;
+            SetField(ref _abilityGhostVotes, value, nameof(AbilityGhostVotes));
+            _abilityGhostVotes.PropertyChanged += AbilityGhostVotes_PropertyChanged;
+        }
     }
 
     #endregion
@@ -173,7 +182,12 @@ public class MutableAppFeatures : INotifyPropertyChanged, IDeletable<ValueChange
     public ScopeTimes AbilityDistributeRoles
     {
         get => _abilityDistributeRoles;
-        set => SetField(ref _abilityDistributeRoles, value, nameof(AbilityDistributeRoles));
+        set
+        {
+            _abilityDistributeRoles.PropertyChanged -= AbilityDistributeRoles_PropertyChanged;
+            SetField(ref _abilityDistributeRoles, value, nameof(AbilityDistributeRoles));
+            _abilityDistributeRoles.PropertyChanged += AbilityDistributeRoles_PropertyChanged;
+        }
     }
 
     #endregion
@@ -183,7 +197,12 @@ public class MutableAppFeatures : INotifyPropertyChanged, IDeletable<ValueChange
     public ScopeTimes PlayerOpenEyes
     {
         get => _playerOpenEyes;
-        set => SetField(ref _playerOpenEyes, value, nameof(PlayerOpenEyes));
+        set
+        {
+            _playerOpenEyes.PropertyChanged -= PlayerOpenEyes_PropertyChanged;
+            SetField(ref _playerOpenEyes, value, nameof(PlayerOpenEyes));
+            _playerOpenEyes.PropertyChanged += PlayerOpenEyes_PropertyChanged;
+        }
     }
 
     #endregion
@@ -193,7 +212,12 @@ public class MutableAppFeatures : INotifyPropertyChanged, IDeletable<ValueChange
     public ScopeTimes SignalGrimoire
     {
         get => _signalGrimoire;
-        set => SetField(ref _signalGrimoire, value, nameof(SignalGrimoire));
+        set
+        {
+            _signalGrimoire.PropertyChanged -= SignalGrimoire_PropertyChanged;
+            SetField(ref _signalGrimoire, value, nameof(SignalGrimoire));
+            _signalGrimoire.PropertyChanged += SignalGrimoire_PropertyChanged;
+        }
     }
 
     #endregion

@@ -245,6 +245,7 @@ public class MutableMeta : INotifyPropertyChanged
         meta.Logo = Logo;
         meta.IsHideTitle = IsHideTitle;
         meta.Almanac = Almanac;
+        meta.AlmanacData = AlmanacData;
         
         // Clear before AddRange so the target ends with exactly this instance's entries rather
         // than appending to them.

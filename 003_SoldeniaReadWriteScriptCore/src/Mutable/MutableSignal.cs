@@ -36,8 +36,7 @@ public class MutableSignal : INotifyPropertyChanged, IDeletable<ValueChangedArgs
             _cardTimes.SetValue(GlobalEnum.None, TimeOfDay.Night);
         }
         
-        // Subscribes to the current CardTimes only; assigning a new CardTimes later does not move
-        // this subscription.
+        // Assigning a new CardTimes later moves this subscription to it.
         CardTimes.PropertyChanged += CardTimes_PropertyChanged;
     }
 
@@ -55,7 +54,12 @@ public class MutableSignal : INotifyPropertyChanged, IDeletable<ValueChangedArgs
     public ScopeTimes CardTimes
     {
         get => _cardTimes;
-        set => SetField(ref _cardTimes, value);
+        set
+        {
+            _cardTimes.PropertyChanged -= CardTimes_PropertyChanged;
+            SetField(ref _cardTimes, value);
+            _cardTimes.PropertyChanged += CardTimes_PropertyChanged;
+        }
     }
 
     public DirectionEnum Direction
