@@ -52,6 +52,9 @@ public static class ScriptParse
 
     private static IEnumerable<byte> GetImageBytes(Stream st)
     {
+        // The stream is disposed when the enumeration ends, whether it ran to the end or was
+        // abandoned.
+        using Stream stream = st;
         // The loop relies on the stream reporting Position and Length. Bytes are read lazily, one
         // per step, and only while the caller enumerates.
         while (st.Position != st.Length)
