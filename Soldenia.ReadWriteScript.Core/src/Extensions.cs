@@ -89,7 +89,7 @@ public static partial class Extensions
     {
         // Puts a space after a lower-case letter followed by a capital, and after a capital that
         // starts a new capitalised word, so "EachDay" becomes "Each Day".
-        return MyRegex().Replace(sortType.ToString(), "$1 ");
+        return WordBoundaryRegex().Replace(sortType.ToString(), "$1 ");
     }
 
     public static string ToNormalString(this SortType sortType)
@@ -156,5 +156,5 @@ public static partial class Extensions
 
 
     [GeneratedRegex("([a-z](?=[A-Z])|[A-Z](?=[A-Z][a-z]))")]
-    private static partial Regex MyRegex();
+    private static partial Regex WordBoundaryRegex();
 }

@@ -131,13 +131,13 @@ public abstract partial class ScriptParseBase
                 case JObject jsonObjectDictionary:
                     {
                         // An id that is an object or an array counts as no id.
-                        string? token = (jsonObjectDictionary["id"] as JValue)?.Value<string>();
-                        if (token is null)
+                        string? id = (jsonObjectDictionary["id"] as JValue)?.Value<string>();
+                        if (id is null)
                         {
                             errorsList.Add($"Object {JsonConvert.SerializeObject(jsonObjectDictionary)} did not have required property id");
                             continue;
                         }
-                        switch (token)
+                        switch (id)
                         {
                             case "_meta":
                                 {
@@ -148,7 +148,7 @@ public abstract partial class ScriptParseBase
                                 }
                             default:
                                 {
-                                    GetCharacterFromJObject(token, ignoreOfficial,charactersList, jsonObjectDictionary, errorsList);
+                                    GetCharacterFromJObject(id, ignoreOfficial,charactersList, jsonObjectDictionary, errorsList);
                                     continue;
                                 }
                         }
@@ -166,7 +166,7 @@ public abstract partial class ScriptParseBase
         return (meta, charactersList.AsReadOnly(), errorsList.AsReadOnly());
     }
 
-    private static (JToken[]? token, string? error) GetTokens(string json)
+    private static (JToken[]? tokens, string? error) GetTokens(string json)
     {
         try
         {
@@ -221,7 +221,7 @@ public abstract partial class ScriptParseBase
     {
         // An official id wins over the custom definition unless ignoreOfficial is set, so the
         // custom fields are dropped silently.
-        Character? official = GetOfficialJsonForCharacter(id);
+        Character? official = GetOfficialCharacter(id);
         if (official is not null && !ignoreOfficial)
         {
             charactersList.Add(official);
@@ -252,15 +252,15 @@ public abstract partial class ScriptParseBase
                 }
             case JTokenType.String:
                 {
-                    string? image2 = image.ToObject<string>();
-                    if (image2 is null)
+                    string? imageString = image.ToObject<string>();
+                    if (imageString is null)
                     {
                         // idk if this would ever happen
                         errorsList.Add("Clockmaker 0 Exception: Failed to convert a token of `JTokenType.String` into a string and I have no clue why");
                     }
                     // A single image string is wrapped into a one-item array, or an empty one if
                     // it could not be read.
-                    string[] images = image2 is null ? [] : new[] { image2 };
+                    string[] images = imageString is null ? [] : new[] { imageString };
                     // Make sure to get rid of the token "image": "string"
                     image.Parent?.Remove();
                     // And then replace it with "image": ["string"]
@@ -286,7 +286,7 @@ public abstract partial class ScriptParseBase
         errorsList.Add($"Invalid Format: Json entry {JsonConvert.SerializeObject(jsonObjectDictionary)} is not of type Character");
     }
 
-    private Character? GetOfficialJsonForCharacter(string id)
+    private Character? GetOfficialCharacter(string id)
     {
         GetOfficialCharacters.TryGetValue(id, out Character? value);
         return value;
@@ -301,14 +301,14 @@ public abstract partial class ScriptParseBase
             errors.Add("Missing Value: `id` cannot be null");
             return;
         }
-        Character? json = GetOfficialJsonForCharacter(id);
+        Character? official = GetOfficialCharacter(id);
         // Bare ids can only name official characters, since there is nothing else to build a
         // character from.
-        if (json is null)
+        if (official is null)
         {
             errors.Add($"Character Not Found: {id} does not match any officially released character");
             return;
         }
-        characters.Add(json);
+        characters.Add(official);
     }
 }

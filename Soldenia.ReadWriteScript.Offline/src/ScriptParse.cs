@@ -84,8 +84,8 @@ public static class ScriptParse
     public static BotcScript DeserializeScript(string json, bool ignoreOfficial = false) =>
         Base.DeserializeScript(json, ignoreOfficial);
 
-    public static MutableBotcScript DeserializeMutableBotcScript(string json, bool igoreOfficial = false) =>
-        Base.DeserializeMutableBotcScript(json, igoreOfficial);
+    public static MutableBotcScript DeserializeMutableBotcScript(string json, bool ignoreOfficial = false) =>
+        Base.DeserializeMutableBotcScript(json, ignoreOfficial);
 
     private static Assembly ScriptParseAssembly { get; } =
         Assembly.GetAssembly(typeof(ScriptParse)) ?? throw new NoNullAllowedException();

@@ -59,17 +59,17 @@ public class MutableAppFeatures : INotifyPropertyChanged, IDeletable<ValueChange
     {
         OnPropertyChanged(nameof(Signals));
         // Unhook the removed signal so its later edits no longer mark this object as changed.
-        e.NewValue.PropertyChanged -= NewValue_PropertyChanged;
+        e.NewValue.PropertyChanged -= MutableSignal_PropertyChanged;
     }
 
     private void Signals_ItemAdded(object? sender, ValueChangedArgs<MutableSignal> e)
     {
         OnPropertyChanged(nameof(Signals));
         // Each added signal is hooked so its own property changes surface as a change to Signals.
-        e.NewValue.PropertyChanged += NewValue_PropertyChanged;
+        e.NewValue.PropertyChanged += MutableSignal_PropertyChanged;
     }
 
-    private void NewValue_PropertyChanged(object? sender, PropertyChangedEventArgs e)
+    private void MutableSignal_PropertyChanged(object? sender, PropertyChangedEventArgs e)
     {
         OnPropertyChanged(nameof(Signals));
     }
@@ -387,24 +387,24 @@ public class MutableAppFeatures : INotifyPropertyChanged, IDeletable<ValueChange
     /// A missing time counts as TimeOfDay.All, and a missing global is stored under
     /// GlobalEnum.None. For example, Pointing with no time and no global sets None to All.
     /// </summary>
-    private static void SetDictionary<T>(T dr, ScopeTimes dict)
+    private static void SetDictionary<T>(T feature, ScopeTimes scopeTimes)
         where T : ITimeOfDay, IGlobal
     {
-        var time = dr.Time ?? TimeOfDay.All;
-        if (!dr.Global.HasValue)
+        var time = feature.Time ?? TimeOfDay.All;
+        if (!feature.Global.HasValue)
         {
-            dict.SetFlag(GlobalEnum.None, time);
+            scopeTimes.SetFlag(GlobalEnum.None, time);
             return;
         }
 
-        dict.SetFlag(dr.Global.Value, time);
+        scopeTimes.SetFlag(feature.Global.Value, time);
     }
 
-    public static void InitDictionary(ScopeTimes dict)
+    public static void InitDictionary(ScopeTimes scopeTimes)
     {
         // Resets GlobalEnum values 1 through 6 to TimeOfDay.None. Value 0 is left as it was.
         for (int i = 1; i < 7; i++)
-            dict.SetValue((GlobalEnum)i, TimeOfDay.None);
+            scopeTimes.SetValue((GlobalEnum)i, TimeOfDay.None);
     }
 
     private void AddSignal(Card signal)

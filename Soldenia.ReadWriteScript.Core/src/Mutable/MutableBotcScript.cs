@@ -100,15 +100,15 @@ public class MutableBotcScript : BotcScript
 
     private bool IsCharactersChanged(
         TrackedList<MutableCharacter> characters,
-        ReadOnlyCollection<Character> readOnlyCollection
+        ReadOnlyCollection<Character> savedCharacters
     )
     {
         // The comparison is positional, so reordering characters counts as a change, and so does a
         // change in count.
-        if (characters.Count != readOnlyCollection.Count)
+        if (characters.Count != savedCharacters.Count)
             return true;
 
-        foreach ((var newCharacter, var character) in characters.Zip(readOnlyCollection))
+        foreach ((var newCharacter, var character) in characters.Zip(savedCharacters))
         {
             if (newCharacter.IsChanged(character, Jinxes.Where(j => j.Parent == newCharacter.Id)))
                 return true;

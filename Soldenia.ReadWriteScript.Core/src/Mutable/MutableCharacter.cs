@@ -276,28 +276,28 @@ public record MutableCharacter : ICharacter, IDeletable<ValueChangedArgs<Mutable
     /// Overwrites every editable field of the target and raises its change events. Tokens are
     /// cloned with the target as parent, and image strings are shared.
     /// </summary>
-    public void CopyTo(MutableCharacter original)
+    public void CopyTo(MutableCharacter target)
     {
-        original.Id = Id;
-        original.Ability = Ability;
-        original.AmyInfo = AmyInfo;
-        original.Edition = Edition;
+        target.Id = Id;
+        target.Ability = Ability;
+        target.AmyInfo = AmyInfo;
+        target.Edition = Edition;
         // Clear before AddRange so the target ends up with exactly this character's items, with no
         // duplicates.
-        original.Reminders.Clear();
-        original.Reminders.AddRange(Reminders.Select(r => r.Clone(original)));
-        original.FirstNightReminder = FirstNightReminder;
-        original.OtherNightReminder = OtherNightReminder;
-        original.FirstNight = FirstNight;
-        original.OtherNight = OtherNight;
-        original.Team = Team;
-        original.Image.Clear();
-        original.Image.AddRange(Image);
-        original.IsPublicAction = IsPublicAction;
-        original.Flavor = Flavor;
-        original.Setup = Setup;
-        original.Name = Name;
-        MutableAppFeatures.CopyTo(original.MutableAppFeatures);
+        target.Reminders.Clear();
+        target.Reminders.AddRange(Reminders.Select(r => r.Clone(target)));
+        target.FirstNightReminder = FirstNightReminder;
+        target.OtherNightReminder = OtherNightReminder;
+        target.FirstNight = FirstNight;
+        target.OtherNight = OtherNight;
+        target.Team = Team;
+        target.Image.Clear();
+        target.Image.AddRange(Image);
+        target.IsPublicAction = IsPublicAction;
+        target.Flavor = Flavor;
+        target.Setup = Setup;
+        target.Name = Name;
+        MutableAppFeatures.CopyTo(target.MutableAppFeatures);
     }
 
     /// <summary>

@@ -64,18 +64,18 @@ public class MutableMeta : INotifyPropertyChanged
         OnPropertyChanged(nameof(Bootlegger));
         // Unsubscribes the same handler added in Bootlegger_ItemAdded; the removed item travels in
         // NewValue.
-        e.NewValue.PropertyChanged -= NewValue_PropertyChanged2;
+        e.NewValue.PropertyChanged -= BootlegRule_PropertyChanged;
     }
     private void Bootlegger_ItemAdded(object? sender, ValueChangedArgs<BootlegRule> e)
     {
         OnPropertyChanged(nameof(Bootlegger));
-        e.NewValue.PropertyChanged += NewValue_PropertyChanged2;
+        e.NewValue.PropertyChanged += BootlegRule_PropertyChanged;
     }
 
     /// <summary>
     /// Relays an edit inside any bootleg rule as a change of the Bootlegger list.
     /// </summary>
-    private void NewValue_PropertyChanged2(object? sender, PropertyChangedEventArgs e)
+    private void BootlegRule_PropertyChanged(object? sender, PropertyChangedEventArgs e)
     {
         OnPropertyChanged(nameof(Bootlegger));
     }
@@ -88,19 +88,19 @@ public class MutableMeta : INotifyPropertyChanged
     private void OtherNight_ItemRemoved(object? sender, ValueChangedArgs<MutableCharacter> e)
     {
         OnPropertyChanged(nameof(OtherNight));
-        e.NewValue.PropertyChanged -= NewValue_PropertyChanged1;
+        e.NewValue.PropertyChanged -= OtherNightCharacter_PropertyChanged;
     }
     
     private void OtherNight_ItemAdded(object? sender, ValueChangedArgs<MutableCharacter> e)
     {
         OnPropertyChanged(nameof(OtherNight));
-        e.NewValue.PropertyChanged += NewValue_PropertyChanged1;
+        e.NewValue.PropertyChanged += OtherNightCharacter_PropertyChanged;
     }
 
     /// <summary>
     /// Relays an edit inside a character in the other-night order as a change of OtherNight.
     /// </summary>
-    private void NewValue_PropertyChanged1(object? sender, PropertyChangedEventArgs e)
+    private void OtherNightCharacter_PropertyChanged(object? sender, PropertyChangedEventArgs e)
     {
         OnPropertyChanged(nameof(OtherNight));
     }
@@ -113,19 +113,19 @@ public class MutableMeta : INotifyPropertyChanged
     private void FirstNight_ItemRemoved(object? sender, ValueChangedArgs<MutableCharacter> e)
     {
         OnPropertyChanged(nameof(FirstNight));
-        e.NewValue.PropertyChanged -= NewValue_PropertyChanged;
+        e.NewValue.PropertyChanged -= FirstNightCharacter_PropertyChanged;
     }
 
     private void FirstNight_ItemAdded(object? sender, ValueChangedArgs<MutableCharacter> e)
     {
         OnPropertyChanged(nameof(FirstNight));
-        e.NewValue.PropertyChanged += NewValue_PropertyChanged;
+        e.NewValue.PropertyChanged += FirstNightCharacter_PropertyChanged;
     }
 
     /// <summary>
     /// Relays an edit inside a character in the first-night order as a change of FirstNight.
     /// </summary>
-    private void NewValue_PropertyChanged(object? sender, PropertyChangedEventArgs e)
+    private void FirstNightCharacter_PropertyChanged(object? sender, PropertyChangedEventArgs e)
     {
         OnPropertyChanged(nameof(FirstNight));
     }

@@ -241,14 +241,14 @@ public class ScopeTimes : INotifyPropertyChanged
     /// value differs, this throws ReadOnlyException partway through, leaving the earlier scopes
     /// already copied.
     /// </summary>
-    public void CopyTo(ScopeTimes loadedSignalCardTimes)
+    public void CopyTo(ScopeTimes target)
     {
-        loadedSignalCardTimes.None = None;
-        loadedSignalCardTimes.Townsfolk = Townsfolk;
-        loadedSignalCardTimes.Outsider = Outsider;
-        loadedSignalCardTimes.Minion = Minion;
-        loadedSignalCardTimes.Demon = Demon;
-        loadedSignalCardTimes.Traveller = Traveller;
-        loadedSignalCardTimes.Dead = Dead;
+        target.None = None;
+        target.Townsfolk = Townsfolk;
+        target.Outsider = Outsider;
+        target.Minion = Minion;
+        target.Demon = Demon;
+        target.Traveller = Traveller;
+        target.Dead = Dead;
     }
 }

@@ -266,11 +266,11 @@ public class TrackedList<T> : List<T>
         return IsSorted(list, (arg1, arg2) => orderFunc(arg1, arg2) > 0);
     }
 
-    public static bool IsSorted(IList<T> list, Func<T, T, bool> isLessThan)
+    public static bool IsSorted(IList<T> list, Func<T, T, bool> isOutOfOrder)
     {
         for (var i = 1; i < list.Count; i++)
         {
-            if (isLessThan(list[i - 1], list[i])) return false;
+            if (isOutOfOrder(list[i - 1], list[i])) return false;
         }
 
         return true;

@@ -93,8 +93,8 @@ public record DistributeRoles : ISpecial, INotifyPropertyChanged, ITimeOfDay, IG
     /// Builds one instance per pair returned by GetPairs(true). The pair's key becomes Global and
     /// its value becomes Time.
     /// </summary>
-    public static IEnumerable<DistributeRoles> Generate(ScopeTimes dict)
+    public static IEnumerable<DistributeRoles> Generate(ScopeTimes scopeTimes)
     {
-        return dict.GetPairs(true).Select(kv => new DistributeRoles(kv.Value, kv.Key));
+        return scopeTimes.GetPairs(true).Select(kv => new DistributeRoles(kv.Value, kv.Key));
     }
     }

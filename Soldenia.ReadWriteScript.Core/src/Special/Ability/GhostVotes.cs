@@ -90,8 +90,8 @@ public record GhostVotes : ISpecial, INotifyPropertyChanged, ITimeOfDay, IGlobal
     /// Each scope and time pair becomes one GhostVotes. The key maps to Global and the value maps
     /// to Time, which is the reverse of the constructor's argument order.
     /// </summary>
-    public static IEnumerable<GhostVotes> Generate(ScopeTimes dict)
+    public static IEnumerable<GhostVotes> Generate(ScopeTimes scopeTimes)
     {
-        return dict.GetPairs(true).Select(kv => new GhostVotes(kv.Value, kv.Key));
+        return scopeTimes.GetPairs(true).Select(kv => new GhostVotes(kv.Value, kv.Key));
     }
     }

@@ -94,8 +94,8 @@ public record Pointing : ISpecial, INotifyPropertyChanged, ITimeOfDay, IGlobal
     /// Yields a Pointing for each pair from GetPairs(true). Each pair supplies Global from its key
     /// and Time from its value.
     /// </summary>
-    public static IEnumerable<Pointing> Generate(ScopeTimes dict)
+    public static IEnumerable<Pointing> Generate(ScopeTimes scopeTimes)
     {
-        return dict.GetPairs(true).Select(kv => new Pointing(kv.Value, kv.Key));
+        return scopeTimes.GetPairs(true).Select(kv => new Pointing(kv.Value, kv.Key));
     }
     }

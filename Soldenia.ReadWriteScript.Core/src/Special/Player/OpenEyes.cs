@@ -84,6 +84,6 @@ public record OpenEyes : ISpecial, ITimeOfDay
     /// <summary>
     /// Splits a combined TimeOfDay flag value into one entry per set flag through AsFlags(true).
     /// </summary>
-    public static IEnumerable<OpenEyes> Generate(TimeOfDay baseFeaturesPlayerOpenEyes) =>
-        baseFeaturesPlayerOpenEyes.AsFlags(true).Select((v) => new OpenEyes(v));
+    public static IEnumerable<OpenEyes> Generate(TimeOfDay time) =>
+        time.AsFlags(true).Select((v) => new OpenEyes(v));
 }

@@ -120,11 +120,11 @@ public record Card : ISpecial, ISignal, IStringValue, ITimeOfDay, IGlobal
     }
 
 
-    public static IEnumerable<Card> Generate(string s, ScopeTimes dict)
+    public static IEnumerable<Card> Generate(string s, ScopeTimes scopeTimes)
     {
         // Creates one Card per pair from the combined scope-time pairs, with every card sharing
         // the same value s. The pair key becomes Global and the pair value becomes Time.
-        return dict.GetPairs(true)
+        return scopeTimes.GetPairs(true)
             .Select(kv => new Card(s, kv.Value, kv.Key));
     }
     

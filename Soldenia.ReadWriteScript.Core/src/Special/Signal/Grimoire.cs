@@ -52,16 +52,16 @@ public record Grimoire : ISpecial, ITimeOfDay, IGlobal
     {
         if (s.Type != Type) throw new InvalidDataException($"Grimoire must have a type of 'signal'");
         if (s.Name != Name) throw new InvalidDataException($"Grimoire must have a name of 'grimoire");
-        var ap = new Grimoire();
+        var grimoire = new Grimoire();
         if (Enum.TryParse<TimeOfDay>(s.Time, true, out var t))
         {
-            ap.Time = t;
+            grimoire.Time = t;
         }
         if (Enum.TryParse<GlobalEnum>(s.Global, true, out var g))
         {
-            ap.Global = g;
+            grimoire.Global = g;
         }
-        return ap;
+        return grimoire;
     }
     /// <summary>
     /// Written by hand so the printed name is ClassName and not a namespace-qualified type name.
@@ -95,6 +95,6 @@ public record Grimoire : ISpecial, ITimeOfDay, IGlobal
     /// One entry per pair from GetPairs(true); each pair's key becomes the scope and its value the
     /// time.
     /// </summary>
-    public static IEnumerable<Grimoire> Generate(ScopeTimes dict) =>
-        dict.GetPairs(true).Select(kv => new Grimoire(kv.Value, kv.Key));
+    public static IEnumerable<Grimoire> Generate(ScopeTimes scopeTimes) =>
+        scopeTimes.GetPairs(true).Select(kv => new Grimoire(kv.Value, kv.Key));
 }

@@ -58,16 +58,16 @@ public record Player : ISpecial, ISignal, IStringValue, ITimeOfDay, IGlobal
         if (s.Value == null) throw new NoNullAllowedException($"Required parameter 'value' cannot be null");
         // Set through the properties after construction, so nothing is subscribed yet and no
         // events are seen by callers.
-        var ap = new Player(s.Value);
+        var player = new Player(s.Value);
         if (Enum.TryParse<TimeOfDay>(s.Time, true, out var t))
         {
-            ap.Time = t;
+            player.Time = t;
         }
         if (Enum.TryParse<GlobalEnum>(s.Global, true, out var g))
         {
-            ap.Global = g;
+            player.Global = g;
         }
-        return ap;
+        return player;
     }
     public override string ToString()
     {
@@ -96,6 +96,6 @@ public record Player : ISpecial, ISignal, IStringValue, ITimeOfDay, IGlobal
     /// <summary>
     /// Every generated entry shares the same value s and differs only in its scope and time pair.
     /// </summary>
-    public static IEnumerable<Player> Generate(string s, ScopeTimes dict) =>
-        dict.GetPairs(true).Select(kv => new Player(s, kv.Value, kv.Key));
+    public static IEnumerable<Player> Generate(string s, ScopeTimes scopeTimes) =>
+        scopeTimes.GetPairs(true).Select(kv => new Player(s, kv.Value, kv.Key));
 }
