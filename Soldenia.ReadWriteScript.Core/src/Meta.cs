@@ -143,10 +143,9 @@ public record Meta
     /// <returns></returns>
     public MutableMeta AsMutable(MutableCharacter[] characters)
     {
-        MutableMeta meta;
         // The night orders go to the constructor together with the characters, while the plain
         // fields are copied by the initializer.
-        meta = new MutableMeta(characters, FirstNight, OtherNight)
+        MutableMeta meta = new MutableMeta(characters, FirstNight, OtherNight)
         {
             Author = Author,
             Background = Background,

@@ -33,7 +33,7 @@ public static class ScriptParse
                 throw new ArgumentException("Parameter source required for homebrew characters");
             }
 
-            return (ScriptParseAssembly.GetManifestResourceStream(cImage[index]) ?? throw new NoNullAllowedException())!;
+            return ScriptParseAssembly.GetManifestResourceStream(cImage[index]) ?? throw new NoNullAllowedException();
         }
 
         // An entry of an archive opened for reading can't seek, so its bytes are copied into a stream

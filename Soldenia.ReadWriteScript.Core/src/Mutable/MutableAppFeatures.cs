@@ -402,9 +402,9 @@ public class MutableAppFeatures : INotifyPropertyChanged, IDeletable<ValueChange
 
     public static void InitDictionary(ScopeTimes scopeTimes)
     {
-        // Resets GlobalEnum values 1 through 6 to TimeOfDay.None. Value 0 is left as it was.
-        for (int i = 1; i < 7; i++)
-            scopeTimes.SetValue((GlobalEnum)i, TimeOfDay.None);
+        // Resets every scope from Townsfolk through Dead to TimeOfDay.None. None is left as it was.
+        for (var scope = GlobalEnum.Townsfolk; scope <= GlobalEnum.Dead; scope++)
+            scopeTimes.SetValue(scope, TimeOfDay.None);
     }
 
     private void AddSignal(Card signal)

@@ -119,9 +119,8 @@ public class MutableBotcScript : BotcScript
 
     public void Save()
     {
-        List<Character>? newCharacters = NewCharacters();
         // Overwriting the base state here makes IsChanged return false until the next edit.
-        base.Characters = newCharacters.AsReadOnly();
+        base.Characters = NewCharacters().AsReadOnly();
         base.Meta = Meta.ToImmutable();
     }
 

@@ -326,7 +326,6 @@ public record MutableCharacter : ICharacter, IDeletable<ValueChangedArgs<Mutable
             globalReminders = [..Reminders.Where(r => r.IsGlobal).Select(r => r.Text)];
         }
         
-        var image = Image.ToArray();
         return new Character()
         {
             Ability = Ability,
@@ -336,16 +335,16 @@ public record MutableCharacter : ICharacter, IDeletable<ValueChangedArgs<Mutable
             FirstNightReminder = FirstNightReminder,
             Flavor = Flavor,
             Id = Id,
-            Image = ImmutableArray.Create(image),
+            Image = [..Image],
             IsPublicAction = IsPublicAction,
             Jinxes = [..jinxes.Where(j => j.Parent == Id).Select(j => new Jinx(){Id = j.Child, Reason = j.Rule})],
             Name = Name,
             OtherNight = OtherNight,
             OtherNightReminder = OtherNightReminder,
-            Reminders = [..Reminders.Where(r => !r.IsGlobal).Select(r => r.Text).ToArray()],
+            Reminders = [..Reminders.Where(r => !r.IsGlobal).Select(r => r.Text)],
             RemindersGlobal = globalReminders,
             Setup = Setup,
-            SpecialFeatures = [..MutableAppFeatures.AsISpecials().ToArray()], 
+            SpecialFeatures = [..MutableAppFeatures.AsISpecials()], 
             Team = Team,
         };
     }

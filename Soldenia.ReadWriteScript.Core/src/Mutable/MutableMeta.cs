@@ -50,8 +50,8 @@ public class MutableMeta : INotifyPropertyChanged
         // Characters not already placed are appended by their own FirstNight number; values below
         // 1 mean the character does not wake. Example: explicit list [a], b.FirstNight=3,
         // c.FirstNight=1 gives [a, c, b].
-        FirstNight.AddRange(characters.Where(c => !FirstNight.Contains(c)).Where(c => (c.FirstNight >= 1)).OrderBy(c => c.FirstNight));
-        OtherNight.AddRange(characters.Where(c => !OtherNight.Contains(c)).Where(c => (c.OtherNight >= 1)).OrderBy(c => c.OtherNight));
+        FirstNight.AddRange(characters.Where(c => !FirstNight.Contains(c)).Where(c => c.FirstNight >= 1).OrderBy(c => c.FirstNight));
+        OtherNight.AddRange(characters.Where(c => !OtherNight.Contains(c)).Where(c => c.OtherNight >= 1).OrderBy(c => c.OtherNight));
     }
 
     private void Bootlegger_OrderChanged(object? sender, ValueChangedArgs<TrackedList<BootlegRule>> e)
@@ -262,9 +262,9 @@ public class MutableMeta : INotifyPropertyChanged
     /// </summary>
     public Meta ToImmutable()
     {
-        var meta = new Meta
+        return new Meta
         {
-            Name = Name!,
+            Name = Name,
             Author = Author,
             Background = Background,
             Logo = Logo,
@@ -275,7 +275,6 @@ public class MutableMeta : INotifyPropertyChanged
             // False is stored as null, so only a set flag shows up in the result.
             IsHideTitle = IsHideTitle ? true : null
         };
-        return meta;
     }
 
     /// <summary>

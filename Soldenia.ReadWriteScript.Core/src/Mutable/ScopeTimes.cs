@@ -213,8 +213,7 @@ public class ScopeTimes : INotifyPropertyChanged
             return time.Value.AsFlags(isCombined).Select(t=>new KeyValuePair<GlobalEnum?, TimeOfDay?>(scope, t));
         
         // A scope set to All becomes a single pair with a null time, standing for "every time".
-        IEnumerable<KeyValuePair<GlobalEnum?, TimeOfDay?>> defaultTime = new[] { new KeyValuePair<GlobalEnum?, TimeOfDay?>(scope, null) };
-        return defaultTime;
+        return new[] { new KeyValuePair<GlobalEnum?, TimeOfDay?>(scope, null) };
 
     }
 

@@ -47,12 +47,11 @@ public record Pointing : ISpecial, INotifyPropertyChanged, ITimeOfDay, IGlobal
     public static implicit operator Special(Pointing h)
     {
         // No parameter is stored, because Pointing is described fully by Time and Global.
-        var special = new Special(Type,
-                                  Name,
-                                  value : null,
-                                  time : h.Time,
-                                  global : h.Global);
-        return special;
+        return new Special(Type,
+                           Name,
+                           value : null,
+                           time : h.Time,
+                           global : h.Global);
     }
 
     /// <summary>

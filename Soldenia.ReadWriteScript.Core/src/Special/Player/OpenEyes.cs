@@ -15,7 +15,7 @@ namespace Soldenia.ReadWriteScript.Core.Special.Player;
 /// </summary>
 public record OpenEyes : ISpecial, ITimeOfDay
 {
-    public const string Key = ("player.open-eyes");
+    public const string Key = "player.open-eyes";
     const string Type = "player";
     const string Name = "open-eyes";
     const string ClassName = "OpenEyes";
@@ -49,16 +49,11 @@ public record OpenEyes : ISpecial, ITimeOfDay
     {
         if (s.Type != Type) throw new InvalidDataException($"OpenEyes must have a type of 'player'");
         if (s.Name != Name) throw new InvalidDataException($"OpenEyes must have a name of 'open-eyes");
-        TimeOfDay t;
-        if (Enum.TryParse<TimeOfDay>(s.Time, true, out var time))
-        {
-            t = time;
-        }
-        else
+        if (!Enum.TryParse<TimeOfDay>(s.Time, true, out var time))
         {
             throw new NoNullAllowedException($"Required parameter 'time' cannot be null");
         }
-        return new OpenEyes(t);
+        return new OpenEyes(time);
     }
     public override string ToString()
     {

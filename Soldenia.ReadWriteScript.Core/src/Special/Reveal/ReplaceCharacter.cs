@@ -10,7 +10,7 @@ namespace Soldenia.ReadWriteScript.Core.Special.Reveal;
 /// </summary>
 public record ReplaceCharacter() : ISpecial, IFlag
 {
-    public const string Key = ("reveal.replace-character");
+    public const string Key = "reveal.replace-character";
     const string Type = "reveal";
     const string Name = "replace-character";
     const string ClassName = "ReplaceCharacter";

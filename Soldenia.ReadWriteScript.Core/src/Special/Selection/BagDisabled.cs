@@ -10,7 +10,7 @@ namespace Soldenia.ReadWriteScript.Core.Special.Selection;
 /// </summary>
 public record BagDisabled() : ISpecial, IFlag
 {
-    public const string Key = ("selection.bag-disabled");
+    public const string Key = "selection.bag-disabled";
     const string Type = "selection";
     const string Name = "bag-disabled";
     const string ClassName = "BagDisabled";

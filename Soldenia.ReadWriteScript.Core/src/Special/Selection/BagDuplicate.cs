@@ -10,7 +10,7 @@ namespace Soldenia.ReadWriteScript.Core.Special.Selection;
 /// </summary>
 public record BagDuplicate() : ISpecial, IFlag
 {
-    public const string Key = ("selection.bag-duplicate");
+    public const string Key = "selection.bag-duplicate";
     const string Type = "selection";
     const string Name = "bag-duplicate";
     const string ClassName = "BagDuplicate";

@@ -15,7 +15,7 @@ namespace Soldenia.ReadWriteScript.Core.Special.Signal;
 /// </summary>
 public record Grimoire : ISpecial, ITimeOfDay, IGlobal
 {
-    public const string Key = ("signal.grimoire");
+    public const string Key = "signal.grimoire";
     const string Type = "signal";
     const string Name = "grimoire";
     const string ClassName = "Grimoire";

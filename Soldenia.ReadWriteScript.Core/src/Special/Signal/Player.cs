@@ -15,7 +15,7 @@ namespace Soldenia.ReadWriteScript.Core.Special.Signal;
 /// </summary>
 public record Player : ISpecial, ISignal, IStringValue, ITimeOfDay, IGlobal
 {
-    public const string Key = ("signal.player");
+    public const string Key = "signal.player";
     const string Type = "signal";
     const string Name = "player";
     const string ClassName = "Player";
