@@ -39,10 +39,10 @@ public static class ScriptParse
         // An entry of an archive opened for reading can't seek, so its bytes are copied into a stream
         // that can.
         using Stream entry = (source.GetEntry(cImage[index]) ?? throw new FileNotFoundException("Image does not exist")).Open();
-        MemoryStream i = new();
-        entry.CopyTo(i);
-        i.Position = 0;
-        return i;
+        MemoryStream copy = new();
+        entry.CopyTo(copy);
+        copy.Position = 0;
+        return copy;
     }
 
     public static IEnumerable<byte> GetImageBytes(this ICharacter c, int index, ZipArchive? source = null)
